@@ -1,0 +1,19 @@
+using System;
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+namespace UniverseConquest2 {
+static class Program
+{
+    /// <summary>
+    /// Runs the main thread in the multithreaded apartment instead of the single-threaded one usual
+    /// for Windows Forms.
+    /// </summary>
+    [MTAThread]
+    static void Main()
+    {
+        UniverseForm form = new UniverseForm();
+        Application.Run(form);
+    }
+}
+}
