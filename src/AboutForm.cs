@@ -83,6 +83,19 @@ public class AboutForm : System.Windows.Forms.Form
 	}
 	#endregion
 	 
+	/// <summary>
+	/// Layout and drawing use the client area, so Width and Height hide the outer size.
+	/// </summary>
+	public new int Width
+	{
+		get { return ClientSize.Width; }
+	}
+
+	public new int Height
+	{
+		get { return ClientSize.Height; }
+	}
+
 	public static AboutForm	GetInstance()
 	{
 		return instance;
@@ -204,6 +217,7 @@ public class AboutForm : System.Windows.Forms.Form
 			backBitmap.Dispose();
 			backBitmap = new Bitmap(Width, Height);
 		}
+		Invalidate();
 	}
 
 	protected override void OnPaint(PaintEventArgs e) 

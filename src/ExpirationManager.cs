@@ -54,7 +54,7 @@ namespace UniverseConquest2
 	    	RegistryKey key1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(reg_key);
 	    	// A missing key makes key1 null and a non-integer value fails the cast; either lands
 	    	// in the catch, which restarts the count at 60 minutes.
-	    	minutesLeft = (int)(key1.GetValue("MinutesLeft"));
+	    	minutesLeft = (int)(key1.GetValue("minutesLeft"));
 	    	key1.Close();
 	  	}
 	  	catch(Exception)

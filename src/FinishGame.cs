@@ -37,6 +37,19 @@ namespace UniverseConquest2
 			if( backgroundBitmap != null ) backgroundBitmap.Dispose();
 		}
 
+		/// <summary>
+		/// Layout and drawing use the client area, so Width and Height hide the outer size.
+		/// </summary>
+		public new int Width
+		{
+			get { return this.ClientSize.Width; }
+		}
+
+		public new int Height
+		{
+			get { return this.ClientSize.Height; }
+		}
+
 		public void SetWinnerName( string s )
 		{
 			winner_name = s;
@@ -44,6 +57,7 @@ namespace UniverseConquest2
 		
 		protected override void OnResize( EventArgs e )
 		{
+			this.Invalidate();
 		}
 		
 		protected override void OnPaintBackground(PaintEventArgs e)

@@ -184,6 +184,19 @@ public class HowToPlay : System.Windows.Forms.Form
 
 
 
+	/// <summary>
+	/// Layout and drawing use the client area, so Width and Height hide the outer size.
+	/// </summary>
+	public new int Width
+	{
+		get { return ClientSize.Width; }
+	}
+
+	public new int Height
+	{
+		get { return ClientSize.Height; }
+	}
+
 	public HowToPlay()
 	{
 		InitializeComponent();
@@ -335,6 +348,7 @@ public class HowToPlay : System.Windows.Forms.Form
 				}
 			}
 		}
+		Invalidate();
 	}
 
 	private void CloseHowToPlay_Click(object sender, System.EventArgs e) 

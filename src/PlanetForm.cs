@@ -83,6 +83,19 @@ namespace UniverseConquest2
 			UpdateTextButtons();
 		}
 		
+		/// <summary>
+		/// Layout and drawing use the client area, so Width and Height hide the outer size.
+		/// </summary>
+		public new int Width
+		{
+			get { return this.ClientSize.Width; }
+		}
+
+		public new int Height
+		{
+			get { return this.ClientSize.Height; }
+		}
+
 		public void UpdateTextButtons()
 		{
 			int selected_planet = UniverseForm.GetInstance().GetSelectedPlanet();
@@ -233,6 +246,7 @@ namespace UniverseConquest2
 					upgradeProductionBtn.Location = new Point( this.Width-upgradeProductionBtn.Width-4*sf, upgradeSpeedBtn.Top-2*sf-upgradeProductionBtn.Height );
 				}
 			}
+			this.Invalidate();
 		}
 
 		/// <summary>

@@ -216,6 +216,19 @@ namespace UniverseConquest2
 		}
 		#endregion
 
+		/// <summary>
+		/// Layout and drawing use the client area, so Width and Height hide the outer size.
+		/// </summary>
+		public new int Width
+		{
+			get { return this.ClientSize.Width; }
+		}
+
+		public new int Height
+		{
+			get { return this.ClientSize.Height; }
+		}
+
 		public string GetAppName() 
 		{
 			return appName;
@@ -294,15 +307,16 @@ namespace UniverseConquest2
 
 			strAppDir = Path.GetDirectoryName( Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName );
 
-			// Window sizes above 400 pixels double every scaled measure (scale_factor 2). This
-			// must happen before InitBitmaps and InitUI, which read it.
-			if( this.Width > 400 || this.Height > 400) 
+			// A maximized window (the primary screen's working area) above 400 pixels doubles every
+			// scaled measure (scale_factor 2). This must happen before InitBitmaps and InitUI, which
+			// read it.
+			if( Screen.PrimaryScreen.WorkingArea.Width > 400 || Screen.PrimaryScreen.WorkingArea.Height > 400) 
 			{
 				scale_factor = 2;
 			}
 
-			strDataDir = strAppDir + "\\data\\";
-			strSaveDir = strAppDir + "\\save\\";
+			strDataDir = strAppDir + Path.DirectorySeparatorChar + "data" + Path.DirectorySeparatorChar;
+			strSaveDir = strAppDir + Path.DirectorySeparatorChar + "save" + Path.DirectorySeparatorChar;
 
 			InitBitmaps();
 
@@ -316,7 +330,7 @@ namespace UniverseConquest2
 			smallFont = new System.Drawing.Font("UC2Font", 9 , System.Drawing.FontStyle.Regular);
 			bigFont = new System.Drawing.Font("UC2Font", 32 , System.Drawing.FontStyle.Bold);
 
-			if( this.Height > 400 || this.Width > 400) 
+			if( Screen.PrimaryScreen.WorkingArea.Height > 400 || Screen.PrimaryScreen.WorkingArea.Width > 400) 
 			{
 				scale_factor = 2;
 			}	
@@ -464,7 +478,7 @@ namespace UniverseConquest2
 
 			this.planetCountSlider = new gTrackBar();
 			this.planetCountSlider.Size = new System.Drawing.Size(140*scale_factor, 23*scale_factor);
-			this.planetCountSlider.SetMinMax(3, 40);
+			this.planetCountSlider.SetMinMax(3, 30);
 			this.planetCountSlider.SetValue(10);
 			this.Controls.Add(planetCountSlider);
 			this.planetCountSlider.SetScaleFactor(scale_factor);
@@ -971,6 +985,8 @@ namespace UniverseConquest2
 			this.prevFleetBtn.Hide();
 			this.closeReportsBtn.Hide();
 			this.disableReportsBtn.Hide();
+			this.listReports.Hide();
+			this.listReports.Items.Clear();
 			this.menuSave.Enabled = false;
 		}
 
@@ -2098,12 +2114,12 @@ namespace UniverseConquest2
 		}
 
 		/// <summary>
-		/// Dragging on the map pans at twice the mouse movement. Moving over the minimap jumps the
-		/// view there without needing a click.
+		/// Dragging on the map pans at twice the mouse movement. Dragging over the minimap jumps
+		/// the view there. A move without the left button held does nothing.
 		/// </summary>
 		private void UniverseForm_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			if(this.gameState == GameState.Game) 
+			if(this.gameState == GameState.Game && e.Button == MouseButtons.Left) 
 			{
 				if(e.Y < this.Height - this.panelSize) 
 				{
@@ -2461,6 +2477,13 @@ namespace UniverseConquest2
 			MakeAIUpgrades();
 			MakeAIMoves();
 			MoveFleets();
+
+			// A game that ended in MoveFleets has gone back to the menu: nothing of it shows now.
+			if(this.gameState != GameState.Game) 
+			{
+				return;
+			}
+
 			UpgradePlanets();
 			UpdateGameInterface();
 			this.Invalidate();
@@ -2508,7 +2531,7 @@ namespace UniverseConquest2
 		/// </summary>
 		public void ShowReports() 
 		{
-			if(this.settings.showRaports == 1) 
+			if(this.settings.showRaports == 1 && this.gameState == GameState.Game) 
 			{
 				int counter = 0;
 				foreach(BattleReport report in this.battleReportList) 
@@ -2687,7 +2710,7 @@ namespace UniverseConquest2
 
 									// Checked after every battle so that players who have been
 									// wiped out are marked at once. The return value is not used
-									// here. A finished game still opens the finish dialog from
+									// here. A finished game opens the finish dialog once, from
 									// inside this loop.
 									IsEndGame();
 
@@ -2779,6 +2802,12 @@ namespace UniverseConquest2
 
 			if(players_left < 2) 
 			{
+				// The finish screen opens once per game; later calls only report the end.
+				if(m_endGame == true) 
+				{
+					return 1;
+				}
+
 				m_endGame = true;
 
 				FinishGame finishGameForm = new FinishGame();
@@ -2847,12 +2876,12 @@ namespace UniverseConquest2
 				}
 			}
 
-			// The state changes before StartGame, and Timer_Tick begins to treat the game as
-			// running right away.
+			// The game is set up before the state changes, since hiding the menu repaints the form
+			// at once and Timer_Tick treats the game as running right away.
+			this.StartGame();
 			this.gameState = GameState.Game;
 			this.HideMenuUI();
 			this.ShowGameUI();
-			this.StartGame();
 			this.Invalidate();
 		}
 
@@ -2979,7 +3008,7 @@ namespace UniverseConquest2
 				writer.Write(planets[i].size);
 				writer.Write(planets[i].moon);
 				writer.Write(planets[i].angle);
-				writer.Write(planets[i].moon);
+				writer.Write(planets[i].moon_speed);
 				// The basic speed is saved without the bonus. The bonus is stored separately and
 				// applied again when GetShipSpeed is called.
 				writer.Write(planets[i].GetBasicShipSpeed());
@@ -3015,12 +3044,22 @@ namespace UniverseConquest2
 		}
 
 		/// <summary>
-		/// Loads the single save file. When called from the menu it first switches into game mode
-		/// and resets per-game state, so a missing file leaves an empty game screen.
+		/// Loads the single save file. A missing file only shows a message. From the menu it resets
+		/// per-game state, reads the save and then switches into game mode.
 		/// </summary>
 		public void LoadGame() 
 		{
-			if(this.gameState != GameState.Game) 
+			FileInfo fileInfo = new FileInfo(this.strDataDir+"save.sv");
+
+			if(fileInfo.Exists == false) 
+			{
+				MessageBox.Show( "There is no saved game");
+				return;
+			}
+
+			bool from_menu = this.gameState != GameState.Game;
+
+			if(from_menu) 
 			{
 				if(this.battleReportList != null) 
 				{
@@ -3036,19 +3075,8 @@ namespace UniverseConquest2
 
 				follow_ai_moves = false;
 				fleetList.Clear();
-
-				this.gameState = GameState.Game;
-				this.HideMenuUI();
-				this.ShowGameUI();
 			}
 
-			FileInfo fileInfo = new FileInfo(this.strDataDir+"save.sv");
-
-			if(fileInfo.Exists == false) 
-			{
-				MessageBox.Show( "There is no saved game");
-				return;
-			}
 			fleetList.Clear();
 
 			FileStream fileStream = new FileStream(this.strDataDir+"save.sv", FileMode.Open);
@@ -3107,7 +3135,7 @@ namespace UniverseConquest2
 				planets[i].size = reader.ReadInt32();
 				planets[i].moon = reader.ReadInt32();
 				planets[i].angle = reader.ReadInt32();
-				planets[i].moon = reader.ReadInt32();
+				planets[i].moon_speed = reader.ReadInt32();
 				planets[i].SetShipSpeed(reader.ReadInt32());
 				
 				planets[i].defence = reader.ReadInt32();
@@ -3150,6 +3178,13 @@ namespace UniverseConquest2
 				
 			reader.Close();
 			fileStream.Close();
+
+			if(from_menu) 
+			{
+				this.gameState = GameState.Game;
+				this.HideMenuUI();
+				this.ShowGameUI();
+			}
 			this.Invalidate();
 		}
 

@@ -208,9 +208,15 @@ namespace UniverseConquest2
             this.Invalidate();
         }
 
+        /// <summary>
+        /// Only a drag with the left button held moves the slider; a click sets it in OnMouseUp.
+        /// </summary>
         protected override void OnMouseMove(MouseEventArgs e)
         {
-            UpdatePos(e);
+            if (e.Button == MouseButtons.Left)
+            {
+                UpdatePos(e);
+            }
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
