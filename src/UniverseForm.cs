@@ -2729,8 +2729,9 @@ namespace UniverseConquest2
 				}
 
 				// Fleets with zero ships are removed in a separate pass because fleetList cannot
-				// change while the foreach above is enumerating it.
-				for (k = 0; k < fleetList.Count; ++k)
+				// change while the foreach above is enumerating it. It runs backwards so that a
+				// removal does not skip the fleet after it.
+				for (k = fleetList.Count - 1; k >= 0; --k)
 				{
 					if (fleetList[k].ships == 0)
 					{
