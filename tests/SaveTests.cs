@@ -40,8 +40,7 @@ namespace UniverseConquest2.Tests
             form.ForceExit();
             form.Dispose();
 
-            form = new UniverseForm();
-            form.Show();
+            form = Start();
             Assert.Empty(Answering(delegate { Click("loadGameBtn"); }));
             Assert.Equal("Game", State);
             Assert.True(Shown("endTurnBtn"));

@@ -16,6 +16,8 @@ namespace UniverseConquest2.Tests
             Assert.Equal(2, Field<gTrackBar>("playerCountSlider").GetValue());
             Assert.Equal(10, Field<gTrackBar>("planetCountSlider").GetValue());
             Assert.Equal("Medium", Field<gButton>("mapSizeBtn").Text);
+            // Scaled from the 800x600 screen that the window is maximized to, not its first size.
+            Assert.Equal(2, form.GetScaleFactor());
         }
 
         [Fact]
