@@ -19,11 +19,6 @@ namespace UniverseConquest2.Tests
             return null;
         }
 
-        static void Press(Form f, string button)
-        {
-            ((Button)Get(f, button)).PerformClick();
-        }
-
         [Fact]
         public void PlanetScreenShowsTheSelectedPlanetAndRunsItsUpgrades()
         {
@@ -38,13 +33,13 @@ namespace UniverseConquest2.Tests
             List<string> seen = Answering(delegate { Menu("menuPlanet"); }, delegate(Form f)
             {
                 count = Get(f, "planet_count");
-                Press(f, "upgradeProductionBtn");
-                Press(f, "nextPlanet");
+                Click(f, "upgradeProductionBtn");
+                Click(f, "nextPlanet");
                 walked[0] = form.GetSelectedPlanet();
-                Press(f, "upgradeSpeedBtn");
-                Press(f, "nextPlanet");
-                Press(f, "upgradeDefenceBtn");
-                Press(f, "prevPlanet");
+                Click(f, "upgradeSpeedBtn");
+                Click(f, "nextPlanet");
+                Click(f, "upgradeDefenceBtn");
+                Click(f, "prevPlanet");
                 walked[1] = form.GetSelectedPlanet();
                 f.Close();
             });
@@ -113,7 +108,7 @@ namespace UniverseConquest2.Tests
                 Menu("menuAbout");
                 AboutForm about = Find<AboutForm>();
                 Assert.Equal("Universe conquest 2", Get(about, "mTitle"));
-                Press(about, "sellavexUrlBtn");
+                Click(about, "sellavexUrlBtn");
                 for (int i = 0; i < 100 && !File.Exists(args); i++)
                     Thread.Sleep(50);
                 Thread.Sleep(100);
