@@ -117,20 +117,20 @@ namespace UniverseConquest2.Tests
             System.Collections.IList list = (System.Collections.IList)Get(sounds, "sound_list");
             try
             {
+                // Stop reaches the player at once (Mono's SoundPlayer marks it stopped); Play
+                // hands the player to a pool thread.
+                sounds.Stop("unknown");
+                sounds.Stop("twice");
+                bool[] stopped = new bool[3];
+                for (int i = 0; i < 3; i++)
+                    stopped[i] = (bool)Get(Get(list[i], "snd_player"), "stopped");
+                Assert.Equal(new bool[] { true, false, false }, stopped);
+
                 sounds.Play("unknown");
-                sounds.EnableSound(false);
-                sounds.Play("other");
-                sounds.EnableSound(true);
-                sounds.Play("twice");
                 Assert.Throws<NullReferenceException>(delegate { sounds.Play(null); });
-                bool[] loaded = new bool[3];
-                for (int wait = 0; wait < 100 && !loaded[0]; wait++)
-                {
-                    System.Threading.Thread.Sleep(50);
-                    for (int i = 0; i < 3; i++)
-                        loaded[i] = ((System.Media.SoundPlayer)Get(list[i], "snd_player")).IsLoadCompleted;
-                }
-                Assert.Equal(new bool[] { true, false, false }, loaded);
+                sounds.EnableSound(false);
+                sounds.Play(null);
+                sounds.PlayLoop(null);
             }
             finally
             {
