@@ -231,7 +231,7 @@ public class AboutForm : System.Windows.Forms.Form
 		else
 			g = e.Graphics;
 
-		g.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, Width, Height));
+		g.FillRectangle(Brushes.Black, new Rectangle(0, 0, Width, Height));
 
 		int bmpWidth = backgroundBitmap.Width;
 		int bmpHeight = backgroundBitmap.Height;
@@ -245,7 +245,7 @@ public class AboutForm : System.Windows.Forms.Form
 		int top = 0;
 		if (Height > Width)
 			top = 25 * UniverseForm.GetInstance().GetScaleFactor();
-		g.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, Width, Height));
+		g.FillRectangle(Brushes.Black, new Rectangle(0, 0, Width, Height));
 		g.DrawImage(backgroundBitmap, new Rectangle(0, 
 						top, width, height), new Rectangle(0, 0, bmpWidth, bmpHeight), GraphicsUnit.Pixel);
 		int landscape = 0;
@@ -256,7 +256,7 @@ public class AboutForm : System.Windows.Forms.Form
 		sf.Alignment = StringAlignment.Center;
 		SizeF	s;
 		s = g.MeasureString(mTitle, bfont);
-		g.DrawString(mTitle, bfont, new SolidBrush(Color.Yellow), new Rectangle(0, 20, Width, ((int)s.Height)*2), sf); 
+		g.DrawString(mTitle, bfont, Brushes.Yellow, new Rectangle(0, 20, Width, ((int)s.Height)*2), sf); 
 		int y = 20 + (int)s.Height;
 		// In portrait an extra title height of space is left, since the title rectangle is twice
 		// the text height.
@@ -264,22 +264,22 @@ public class AboutForm : System.Windows.Forms.Form
 			y += (int)s.Height;
 
 		if (UniverseForm.GetInstance().GetExpirationManager().IsDemoVersion()) {
-			g.DrawString("(Demo version)", nfont, new SolidBrush(Color.LightGray), new Rectangle(0, y, Width, 40), sf); 
+			g.DrawString("(Demo version)", nfont, Brushes.LightGray, new Rectangle(0, y, Width, 40), sf); 
 		}
 		y += 35;
 		if (landscape == 0) {
 			s = g.MeasureString("See more at:", nfont);
 			if (UniverseForm.GetInstance().GetExpirationManager().IsDemoVersion()) {
-				g.DrawString("Buy full version at:", nfont, new SolidBrush(Color.LightGray), new Rectangle(0, y, Width, 50), sf); 
+				g.DrawString("Buy full version at:", nfont, Brushes.LightGray, new Rectangle(0, y, Width, 50), sf); 
 			}
 			else {
-				g.DrawString("See more at:", nfont, new SolidBrush(Color.LightGray), new Rectangle(0, y, Width, 50), sf); 
+				g.DrawString("See more at:", nfont, Brushes.LightGray, new Rectangle(0, y, Width, 50), sf); 
 			}
 			y += 15;
 		}
 		else {
 			s = g.MeasureString("See more at:", nfont);
-			g.DrawString("See more at:", nfont, new SolidBrush(Color.LightGray), new Rectangle(0, y, Width, 50), sf); 
+			g.DrawString("See more at:", nfont, Brushes.LightGray, new Rectangle(0, y, Width, 50), sf); 
 		}
 		y += (int)s.Height;
 		// The link button is moved during painting, so its place follows the text drawn above it.
@@ -290,7 +290,7 @@ public class AboutForm : System.Windows.Forms.Form
 
 			if (g != null && nfont != null)
 			{
-			SolidBrush		bd = new SolidBrush(Color.Red);
+			Brush		bd = Brushes.Red;
 			Rectangle		rd = new Rectangle(0, y, Width, 80);
 			if (f != null && bd != null)
 				{				
@@ -304,6 +304,9 @@ public class AboutForm : System.Windows.Forms.Form
 			}
 		}
 		e.Graphics.DrawImage(backBitmap, 0, 0);
+		sf.Dispose();
+		if (g != e.Graphics)
+			g.Dispose();
 	}
 
 	protected override void OnPaintBackground(PaintEventArgs e) 

@@ -75,10 +75,10 @@ namespace UniverseConquest2
 		
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			e.Graphics.FillRectangle( new SolidBrush( Color.Black ), new Rectangle( 0, 0, this.Width, this.Height ) );
+			e.Graphics.FillRectangle( Brushes.Black, new Rectangle( 0, 0, this.Width, this.Height ) );
 
 			Graphics g = e.Graphics;
-			g.FillRectangle( new SolidBrush( Color.Black ), new Rectangle( 0, 0, this.Width, this.Height ) );
+			g.FillRectangle( Brushes.Black, new Rectangle( 0, 0, this.Width, this.Height ) );
 			int w = backgroundBitmap.Width;
 			int h = backgroundBitmap.Height;
 			int nw = w;
@@ -95,13 +95,13 @@ namespace UniverseConquest2
 			// step.
 			if( this.Height>this.Width )
 			ny = 25*UniverseForm.GetInstance().GetScaleFactor();
-			g.FillRectangle( new SolidBrush( Color.Black ), new Rectangle( 0, 0, this.Width, this.Height ) );
+			g.FillRectangle( Brushes.Black, new Rectangle( 0, 0, this.Width, this.Height ) );
 			g.DrawImage( backgroundBitmap, new Rectangle( 0, ny, nw, nh ), new Rectangle( 0, 0, w, h ), GraphicsUnit.Pixel );
 			
 
 			StringFormat drawFormat = new StringFormat();
 			drawFormat.Alignment = StringAlignment.Center;
-			e.Graphics.DrawString( "Mighty "+winner_name+" conquered the galaxy!", gameFont, new SolidBrush( Color.Orange ),
+			e.Graphics.DrawString( "Mighty "+winner_name+" conquered the galaxy!", gameFont, Brushes.Orange,
 			                      new RectangleF( 0, 20, this.Width, 100 ), drawFormat );
 			
 			int k=1;
@@ -111,9 +111,9 @@ namespace UniverseConquest2
 			if( this.Width>400 || this.Height>400 ) k=2;
 			
 			int Y = 70*k;
-			e.Graphics.DrawString( "Name: ", smallFont, new SolidBrush( Color.LightBlue ), new Rectangle( 5, Y+10, this.Width, 60 ) );
-			e.Graphics.DrawString( "Ships\nbuilt:", smallFont, new SolidBrush( Color.LightBlue ), new Rectangle( (int)(this.Width*0.4), Y, this.Width, 60 ) );
-			e.Graphics.DrawString( "Planets\nconquered:", smallFont, new SolidBrush( Color.LightBlue ), new Rectangle( (int)(this.Width*0.67), Y, this.Width, 60 ) );
+			e.Graphics.DrawString( "Name: ", smallFont, Brushes.LightBlue, new Rectangle( 5, Y+10, this.Width, 60 ) );
+			e.Graphics.DrawString( "Ships\nbuilt:", smallFont, Brushes.LightBlue, new Rectangle( (int)(this.Width*0.4), Y, this.Width, 60 ) );
+			e.Graphics.DrawString( "Planets\nconquered:", smallFont, Brushes.LightBlue, new Rectangle( (int)(this.Width*0.67), Y, this.Width, 60 ) );
 			
 			int color = 0;
 			int n = 0;
@@ -134,24 +134,27 @@ namespace UniverseConquest2
 				if( color==7 ) c = Color.LightBlue;
 				if( color==8 ) c = Color.Orange;
 				if( color==9 ) c = Color.LightGray;
+				SolidBrush cb = new SolidBrush( c );
 				
 				// This is n % 3 == 0, which selects the name column.
 				if( n==n/3*3 )
-				e.Graphics.DrawString( s, smallFont, new SolidBrush( c), new Rectangle( 5, Y, this.Width, 40 ) );
+				e.Graphics.DrawString( s, smallFont, cb, new Rectangle( 5, Y, this.Width, 40 ) );
 				
 				if( n==n/3*3+1 )
-				e.Graphics.DrawString( s, smallFont, new SolidBrush( c), new Rectangle( (int)(this.Width*0.4), Y, this.Width, 40 ) );
+				e.Graphics.DrawString( s, smallFont, cb, new Rectangle( (int)(this.Width*0.4), Y, this.Width, 40 ) );
 
 				if( n==n/3*3+2 )
 				{
 				// The third value sits at 78 percent of the width, not 67 like its header, so it
 				// lines up under the header's longer text.
-				e.Graphics.DrawString( s, smallFont, new SolidBrush( c), new Rectangle( (int)(this.Width*0.78), Y, this.Width, 40 ) );
+				e.Graphics.DrawString( s, smallFont, cb, new Rectangle( (int)(this.Width*0.78), Y, this.Width, 40 ) );
 				color++;
 				Y += 14*k;
 				}
 				n++;
+				cb.Dispose();
 			}
+			drawFormat.Dispose();
 		}
 
 		private void menuItem2_Click(object sender, System.EventArgs e)
@@ -164,6 +167,12 @@ namespace UniverseConquest2
 			if( disposing && components != null )
 			{
 				components.Dispose();
+			}
+			if( disposing )
+			{
+				if( backgroundBitmap != null ) backgroundBitmap.Dispose();
+				if( gameFont != null ) gameFont.Dispose();
+				if( smallFont != null ) smallFont.Dispose();
 			}
 			base.Dispose( disposing );
 		}

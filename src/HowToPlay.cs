@@ -86,6 +86,7 @@ public class HowToPlay : System.Windows.Forms.Form
 							bmp_width, bmp_height), 
 							0, 0, bmp.Width, bmp.Height, 
 							GraphicsUnit.Pixel, ca); 
+				ca.Dispose();
 			}
 		}
 
@@ -362,7 +363,7 @@ public class HowToPlay : System.Windows.Forms.Form
 
 		Graphics Gfx;               
 		Gfx = e.Graphics;
-		Gfx.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, Width, Height));
+		Gfx.FillRectangle(Brushes.Black, new Rectangle(0, 0, Width, Height));
 
 		int bmpWidth = backgroundBitmap.Width;
 		int bmpHeight = backgroundBitmap.Height;
@@ -379,7 +380,7 @@ public class HowToPlay : System.Windows.Forms.Form
 		// In portrait the background is moved down by 25 units times the scale factor.
 		if (Height > Width)
 			top = 25 * UniverseForm.GetInstance().GetScaleFactor();
-		Gfx.FillRectangle(new SolidBrush(Color.Black), new Rectangle(0, 0, Width, Height));
+		Gfx.FillRectangle(Brushes.Black, new Rectangle(0, 0, Width, Height));
 		Gfx.DrawImage(backgroundBitmap, new Rectangle(0, 
 						top, width, height), new Rectangle(0, 0, bmpWidth, bmpHeight), GraphicsUnit.Pixel);
 

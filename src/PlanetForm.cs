@@ -315,7 +315,7 @@ namespace UniverseConquest2
 			Graphics g = e.Graphics;
 
 			// Draw background
-			g.FillRectangle( new SolidBrush( Color.Black ), 0, 0, this.Width, this.Height );
+			g.FillRectangle( Brushes.Black, 0, 0, this.Width, this.Height );
 
 			// Draw planet image
 			g.DrawImage( backBitmap, this.Width/2-backBitmap.Width/2, this.Height/3-backBitmap.Height/2 );
@@ -327,7 +327,7 @@ namespace UniverseConquest2
 			
 			StringFormat drawFormat = new StringFormat();
 			drawFormat.Alignment = StringAlignment.Center;
-			g.DrawString( s, bigFont, new SolidBrush( Color.LightBlue ), new Rectangle( 0, 10*UniverseForm.GetInstance().GetScaleFactor(), this.Width, this.Height ), drawFormat );
+			g.DrawString( s, bigFont, Brushes.LightBlue, new Rectangle( 0, 10*UniverseForm.GetInstance().GetScaleFactor(), this.Width, this.Height ), drawFormat );
 
 			int selected_planet = UniverseForm.GetInstance().GetSelectedPlanet();
 			s = "Ships: "+UniverseForm.GetInstance().GetCurrShipCount()+"\n";
@@ -351,7 +351,7 @@ namespace UniverseConquest2
 			g.DrawString( "Production ("+(UniverseForm.GetInstance().GetPlanets()[selected_planet].production_bonus*2+1)+" turns):", mediumFont, wheat_brush, new Rectangle( 0, upgradeProductionBtn.Top+4*sf, upgradeProductionBtn.Left, upgradeProductionBtn.Height ), drawFormat );
 			g.DrawString( "Ship speed ("+(UniverseForm.GetInstance().GetPlanets()[selected_planet].ship_speed_bonus*2+1)+" turns):", mediumFont, wheat_brush, new Rectangle( 0, upgradeSpeedBtn.Top+4*sf, upgradeSpeedBtn.Left, upgradeSpeedBtn.Height ), drawFormat );
 			g.DrawString( "Defence ("+(UniverseForm.GetInstance().GetPlanets()[selected_planet].defence*2+1)+" turns):", mediumFont, wheat_brush, new Rectangle( 0, upgradeDefenceBtn.Top+4*sf, upgradeDefenceBtn.Left, upgradeDefenceBtn.Height ), drawFormat );
-			
+			drawFormat.Dispose();
 		}
 
 		protected override void Dispose( bool disposing )
@@ -359,6 +359,12 @@ namespace UniverseConquest2
 			if( disposing && components != null )
 			{
 				components.Dispose();
+			}
+			if( disposing )
+			{
+				if( backBitmap != null ) backBitmap.Dispose();
+				if( bigFont != null ) bigFont.Dispose();
+				if( mediumFont != null ) mediumFont.Dispose();
 			}
 			base.Dispose( disposing );
 		}

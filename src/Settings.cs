@@ -40,8 +40,9 @@ class Settings
 		// Any failure, such as a missing key or value, or a value that is not a DWORD, leads to
 		// the catch block, which writes all options as 1. Values read before the failure stay in
 		// the fields.
+		RegistryKey r = null;
 		try {
-			RegistryKey r = Registry.LocalMachine.OpenSubKey(@"Software\SellaVex\UC2");
+			r = Registry.CurrentUser.OpenSubKey(@"Software\SellaVex\UC2");
 			showFleetDest = (int)r.GetValue("showFleetDest");
 			showRaports = (int)r.GetValue("showRaports");
 			showPlanetInfo = (int)r.GetValue("showPlanetInfo");
@@ -51,7 +52,9 @@ class Settings
 			r.Close();
 		}
 		catch (Exception) {
-			RegistryKey r = Registry.LocalMachine.CreateSubKey(@"Software\SellaVex\UC2");
+			if (r != null)
+				r.Close();
+			r = Registry.CurrentUser.CreateSubKey(@"Software\SellaVex\UC2");
 			r.SetValue("showFleetDest", 1);
 			r.SetValue("showRaports", 1);
 			r.SetValue("showPlanetInfo", 1);
@@ -65,7 +68,7 @@ class Settings
 	public void Save()
 	{
 		// CreateSubKey opens the key if it already exists, so saving overwrites earlier values.
-		RegistryKey r = Registry.LocalMachine.CreateSubKey(@"Software\SellaVex\UC2");
+		RegistryKey r = Registry.CurrentUser.CreateSubKey(@"Software\SellaVex\UC2");
 		r.SetValue("showFleetDest", showFleetDest);
 		r.SetValue("showRaports", showRaports);
 		r.SetValue("showPlanetInfo", showPlanetInfo);

@@ -624,11 +624,6 @@ namespace UniverseConquest2
 		/// </summary>
 		public void NextFleet()
 		{
-			if(Settings.GetInstance().buttonSounds != 0) 
-			{
-				SoundModule.GetInstance().Play("click");
-			}
-
 			int k = selectedFleet + 1;
 
 			// selectedFleet is -1 when nothing is selected, so the search starts at 0.
@@ -1214,7 +1209,7 @@ namespace UniverseConquest2
 		/// </summary>
 		public void DrawMiniMap(System.Drawing.Graphics gx)
 		{
-			System.Drawing.Pen whitePen   = new System.Drawing.Pen(System.Drawing.Color.White);
+			System.Drawing.Pen whitePen   = System.Drawing.Pens.White;
 
 			System.Drawing.Rectangle bgRect = new System.Drawing.Rectangle( 5, this.Height - 5 - minimapSize , minimapSize, minimapSize);
 			
@@ -1364,6 +1359,7 @@ namespace UniverseConquest2
 			format.Alignment = StringAlignment.Far;
 			gx.DrawString("Planet: ", gameFont, this.lightblue_brush, new System.Drawing.Rectangle(0, this.nextPlanetBtn.Top+2, this.prevPlanetBtn.Left , this.nextPlanetBtn.Height), format);
 			gx.DrawString("Fleet: ", gameFont, this.lightblue_brush, new System.Drawing.Rectangle(0, this.nextFleetBtn.Top+2, this.prevFleetBtn.Left , this.nextFleetBtn.Height), format);
+			format.Dispose();
 		}
 
 		/// <summary>
@@ -1514,7 +1510,9 @@ namespace UniverseConquest2
 						s += "Prod: " + ((int)(planets[i].production*actual_prod));
 					}
 
-					gx.DrawString(s, this.smallFont, new System.Drawing.SolidBrush(col), new System.Drawing.Rectangle(planets[i].GetPx()-vpx+size, planets[i].GetPy()-vpy- (int)(size*0.3), 140, 100));
+					System.Drawing.SolidBrush label_brush = new System.Drawing.SolidBrush(col);
+					gx.DrawString(s, this.smallFont, label_brush, new System.Drawing.Rectangle(planets[i].GetPx()-vpx+size, planets[i].GetPy()-vpy- (int)(size*0.3), 140, 100));
+					label_brush.Dispose();
 				}			
 			}
 		}
@@ -1640,7 +1638,8 @@ namespace UniverseConquest2
 					// matches the direction Arrow expects.
 					int arrow_angle = CalcAngle( fleet.desc_x-vpx, fleet.desc_y-vpy, fleet.GetPx()-vpx, fleet.GetPy()-vpy);
 
-					arrow.SetBrush(new SolidBrush(xc));
+					SolidBrush fleet_brush = new SolidBrush(xc);
+					arrow.SetBrush(fleet_brush);
 					arrow.SetAngle(arrow_angle);
 
 					double step_x = 0;
@@ -1661,9 +1660,9 @@ namespace UniverseConquest2
 						step_x = size * (fleet.desc_x - fleet.GetPx())/sr;
 						step_y = size * (fleet.desc_y - fleet.GetPy())/sr;
 
-						// The number of steps comes from the x component alone. For a purely
-						// vertical path step_x is 0, and the division gives a non-finite value.
-						int maxSteps = (int)((fleet.desc_x - fleet.GetPx())/step_x);
+						// The number of steps is the path length over the arrow spacing, so a
+						// purely vertical path gets its arrows too.
+						int maxSteps = (int)(sr/size);
 						
 						for (int i = 1; i < maxSteps+1; ++i)
 						{
@@ -1673,8 +1672,9 @@ namespace UniverseConquest2
 
 						System.Drawing.Rectangle crossRect = new System.Drawing.Rectangle(fleet.desc_x-vpx- (int)((double)size/6.0), fleet.desc_y-vpy - (int)((double)size/6.0), (int)((double)size/3.0), (int)((double)size/3.0));
 						
-						gx.FillEllipse(new System.Drawing.SolidBrush(xc), crossRect);
+						gx.FillEllipse(fleet_brush, crossRect);
 					}
+					fleet_brush.Dispose();
 				}
 
 				if(fleet.GetPx()-vpx+planetSize >= 0 && fleet.GetPx()-vpx <= this.Width && fleet.GetPy()-vpy+planetSize >= 0 && fleet.GetPy()-vpy <= this.Height) 
@@ -1692,7 +1692,7 @@ namespace UniverseConquest2
 
 					if(this.fleetList.IndexOf(fleet) == this.selectedFleet) 
 					{
-						gx.DrawRectangle(new System.Drawing.Pen(System.Drawing.Color.DarkGreen), new System.Drawing.Rectangle(fleet.GetPx()-this.vpx-fleet_size/2-1,fleet.GetPy()-this.vpy-fleet_size/2-1,fleet_size,fleet_size));
+						gx.DrawRectangle(System.Drawing.Pens.DarkGreen, new System.Drawing.Rectangle(fleet.GetPx()-this.vpx-fleet_size/2-1,fleet.GetPy()-this.vpy-fleet_size/2-1,fleet_size,fleet_size));
 					}			
 				}
 			}
@@ -1731,8 +1731,9 @@ namespace UniverseConquest2
 				System.Drawing.SolidBrush sbrush = new System.Drawing.SolidBrush(markCol);
 				gx.FillRectangle(sbrush, new System.Drawing.Rectangle(report.px-this.vpx-2, report.py-this.vpy-2, (int)size.Width+2, (int)size.Height+2));
 				gx.DrawString(str, smallFont, white_brush, new System.Drawing.Rectangle(report.px-this.vpx, report.py-this.vpy, (int)size.Width, (int)size.Height));
+				sbrush.Dispose();
 				
-				System.Drawing.Pen whitePen = new System.Drawing.Pen(System.Drawing.Color.White);
+				System.Drawing.Pen whitePen = System.Drawing.Pens.White;
 				gx.DrawRectangle(whitePen, new System.Drawing.Rectangle(report.px-this.vpx-2, report.py-this.vpy-2, (int)size.Width+2, (int)size.Height+2));
 			}
 		}
@@ -1776,6 +1777,7 @@ namespace UniverseConquest2
 				DrawMessages(gx);
 			}
 
+			gx.Dispose();
 			e.Graphics.DrawImage(m_backBitmap, 0, 0);
 		}
 
@@ -1785,7 +1787,8 @@ namespace UniverseConquest2
 
 			System.Drawing.Font font = new System.Drawing.Font("uc2font", 12 , System.Drawing.FontStyle.Regular);
 
-			g.DrawString(message[0], font, new System.Drawing.SolidBrush(System.Drawing.Color.Red), new System.Drawing.Rectangle(0, 0, this.Width, this.Height));
+			g.DrawString(message[0], font, this.red_brush, new System.Drawing.Rectangle(0, 0, this.Width, this.Height));
+			font.Dispose();
 		}
 
 		public void DrawMainMenu(System.Drawing.Graphics gx)
@@ -1818,7 +1821,11 @@ namespace UniverseConquest2
 			gx.DrawString("Map size: ", gameFont, blue_brush, new System.Drawing.Rectangle(0, this.mapSizeBtn.Top+3, this.playerNameEdit.Left - 6 , this.playerNameEdit.Height), rightFormat);
 			gx.DrawString("AI players: ", gameFont, blue_brush, new System.Drawing.Rectangle(0, this.playerCountSlider.Top+3, this.playerNameEdit.Left - 6 , this.playerNameEdit.Height), rightFormat);
 			gx.DrawString("Planets: ", gameFont, blue_brush, new System.Drawing.Rectangle(0, this.planetCountSlider.Top+3, this.playerNameEdit.Left - 6 , this.playerNameEdit.Height), rightFormat);
-			gx.DrawString(this.appName, this.bigFont, new SolidBrush(Color.FromArgb(70, 70, 250)), new System.Drawing.Rectangle(0, 0, this.Width, this.Height/2), centerFormat);			
+			SolidBrush title_brush = new SolidBrush(Color.FromArgb(70, 70, 250));
+			gx.DrawString(this.appName, this.bigFont, title_brush, new System.Drawing.Rectangle(0, 0, this.Width, this.Height/2), centerFormat);			
+			title_brush.Dispose();
+			rightFormat.Dispose();
+			centerFormat.Dispose();
 		}
 
 		/// <summary>
@@ -2831,6 +2838,7 @@ namespace UniverseConquest2
 				{
 					ExitToMenu();
 				}
+				finishGameForm.Dispose();
 				return 1;
 			}
 			return 0;
@@ -3045,8 +3053,8 @@ namespace UniverseConquest2
 		}
 
 		/// <summary>
-		/// Loads the single save file. A missing file only shows a message. From the menu it resets
-		/// per-game state, reads the save and then switches into game mode.
+		/// Loads the single save file. A missing file only shows a message. It resets per-game
+		/// state, reads the save and, when called from the menu, then switches into game mode.
 		/// </summary>
 		public void LoadGame() 
 		{
@@ -3078,6 +3086,11 @@ namespace UniverseConquest2
 				fleetList.Clear();
 			}
 
+			// A load during a game leaves behind that game's reports, its end and the watching of
+			// the computer players, as a load from the menu does.
+			this.battleReportList.Clear();
+			m_endGame = false;
+			follow_ai_moves = false;
 			fleetList.Clear();
 
 			FileStream fileStream = new FileStream(this.strDataDir+"save.sv", FileMode.Open);

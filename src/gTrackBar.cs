@@ -144,9 +144,10 @@ namespace UniverseConquest2
             StringFormat sf = new StringFormat();
             sf.Alignment = StringAlignment.Center;
             e.Graphics.DrawString(value.ToString(), font,
-                                        new SolidBrush(Color.White),
+                                        Brushes.White,
                                         (RectangleF)new Rectangle(0, 0, ClientSize.Width, ClientSize.Height),
                                         sf);
+            sf.Dispose();
         }
 
         /// <summary>
@@ -254,7 +255,7 @@ namespace UniverseConquest2
             n_values = max - min+1;
             double slice = w / n_values;
 
-            double pos = (value - min) * slice - (min/n_values)*slice;
+            double pos = (value - min) * slice;
 
             // With many values the slice shrinks, so the slider is held to at least 12 px times
             // scale_factor.

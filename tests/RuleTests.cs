@@ -41,6 +41,12 @@ namespace UniverseConquest2.Tests
             Assert.Equal(5, t.GetValue());
             Call(t, "OnMouseUp", Mouse(MouseButtons.Left, 240, 5));
             Assert.Equal(9, t.GetValue());
+
+            // A range above 0 draws the slider where the pointer that picks the value stands.
+            t.SetMinMax(10, 19);
+            Call(t, "OnMouseUp", Mouse(MouseButtons.Left, 126, 5));
+            Assert.Equal(15, t.GetValue());
+            Assert.Equal(126, Get(t, "sliderPos"));
         }
 
         [Fact]
@@ -97,10 +103,10 @@ namespace UniverseConquest2.Tests
         [Fact]
         public void SettingsLoadWritesDefaultsWhenTheKeyIsMissing()
         {
-            Registry.LocalMachine.DeleteSubKeyTree(@"Software\SellaVex\UC2", false);
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\SellaVex\UC2", false);
             Settings s = new Settings();
             s.Load();
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\SellaVex\UC2");
+            RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\SellaVex\UC2");
             foreach (string name in new string[] { "showFleetDest", "showRaports", "showPlanetInfo", "soundEnabled", "backgroundMusicEnabled", "buttonSounds" })
                 Assert.Equal(1, key.GetValue(name));
             Assert.Equal(1, s.showRaports);

@@ -74,7 +74,7 @@ namespace UniverseConquest2.Tests
             ((CheckBox)Get(options, "checkFleetDest")).Checked = false;
             ((MenuItem)Get(options, "menuOK")).PerformClick();
 
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\SellaVex\UC2");
+            RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\SellaVex\UC2");
             Assert.Equal(new object[] { 0, 0, 1, 1, 1, 1 }, new object[] { key.GetValue("showPlanetInfo"), key.GetValue("showFleetDest"),
                 key.GetValue("showRaports"), key.GetValue("soundEnabled"), key.GetValue("backgroundMusicEnabled"), key.GetValue("buttonSounds") });
             Settings read = Field<Settings>("settings");
@@ -86,7 +86,7 @@ namespace UniverseConquest2.Tests
             Assert.False(((CheckBox)Get(options, "checkPlanetInfo")).Checked);
             ((CheckBox)Get(options, "checkPlanetInfo")).Checked = true;
             ((MenuItem)Get(options, "menuCancel")).PerformClick();
-            Assert.Equal(0, Registry.LocalMachine.OpenSubKey(@"Software\SellaVex\UC2").GetValue("showPlanetInfo"));
+            Assert.Equal(0, Registry.CurrentUser.OpenSubKey(@"Software\SellaVex\UC2").GetValue("showPlanetInfo"));
         }
 
         [Fact]
