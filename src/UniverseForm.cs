@@ -3070,24 +3070,14 @@ namespace UniverseConquest2
 
 			if(from_menu) 
 			{
-				if(this.battleReportList != null) 
-				{
-					this.battleReportList.Clear();
-				}
-
-				m_endGame = false;
-
 				m_backBitmap.Dispose();
 				// This uses the map size that is current before loading. OnResize later makes it
 				// the window size again.
 				m_backBitmap = new Bitmap(this.mapWidth, this.mapHeight);
-
-				follow_ai_moves = false;
-				fleetList.Clear();
 			}
 
-			// A load during a game leaves behind that game's reports, its end and the watching of
-			// the computer players, as a load from the menu does.
+			// From the menu or during a game, a load leaves behind the old game's reports, its end
+			// and the watching of the computer players.
 			this.battleReportList.Clear();
 			m_endGame = false;
 			follow_ai_moves = false;
