@@ -1,19 +1,4 @@
 using System;
-using dc = System.Drawing.Color;
-using df = System.Drawing.Font;
-using dfs = System.Drawing.FontStyle;
-using ds = System.Drawing.Size;
-using dt = System.Drawing.Text;
-using dtag = System.Drawing.Graphics;
-using dtr = System.Drawing.Rectangle;
-using dp = System.Drawing.Point;
-using dd = System.Drawing.Drawing2D;
-using dl = System.Drawing.Bitmap;
-using dsf = System.Drawing.StringFormat;
-using s = System.String;
-using di = System.Drawing.Image;
-using dtpe = System.Drawing.ToolboxBitmapAttribute;
-using de=System.Exception;
 
 
 namespace UniverseConquest2{
@@ -31,7 +16,7 @@ class SinCosTable{
 		_cos = new double[360];
 
 		for(int i = 0; i < 360; i++){
-			double r = i*3.141592653589793/180.0;
+			double r = i*Math.PI/180.0;
 			_sin[i] = Math.Sin(r);
 			_cos[i] = Math.Cos(r);
 		}

@@ -1,19 +1,5 @@
 using System;
-using sm = System.Media;
-using dc = System.Drawing.Color;
-using df = System.Drawing.Font;
-using dfs = System.Drawing.FontStyle;
-using ds = System.Drawing.Size;
-using dt = System.Drawing.Text;
-using dtag = System.Drawing.Graphics;
-using dtr = System.Drawing.Rectangle;
-using dp = System.Drawing.Point;
-using dd = System.Drawing.Drawing2D;
-using dl = System.Drawing.Bitmap;
-using dsf = System.Drawing.StringFormat;
-using s = System.String;
-using di = System.Drawing.Image;
-using dtpe = System.Drawing.ToolboxBitmapAttribute;
+using System.Media;
 using System.Collections.Generic;
 
 
@@ -43,8 +29,7 @@ class SoundModule{
 		soundEnabled = es;
 	}
 	public void AddSound(string snd_fn, string name){
-		Sound an_snd = new Sound(snd_fn, name);
-		sound_list.Add(an_snd);
+		sound_list.Add(new Sound(snd_fn, name));
 	}
 	/// <summary>
 	/// A null name throws here. An unknown name does nothing, and with duplicate names only the
@@ -96,7 +81,7 @@ class SoundModule{
 	}
 	class Sound{
 		string name = "";
-		sm.SoundPlayer snd_player;
+		SoundPlayer snd_player;
 
 		public void Play(){
 			snd_player.Play();
@@ -115,7 +100,7 @@ class SoundModule{
 
 		}
 		public Sound(string fn, string n){
-			snd_player = new sm.SoundPlayer(fn);
+			snd_player = new SoundPlayer(fn);
 			name = n;
 		}
 
