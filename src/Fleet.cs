@@ -10,8 +10,8 @@ namespace UniverseConquest2
         public int owner;
 
         // destination coords
-        public int desc_x;
-        public int desc_y;
+        public int dest_x;
+        public int dest_y;
 
         // fleet position
         private double px;

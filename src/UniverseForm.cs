@@ -895,9 +895,9 @@ namespace UniverseConquest2
 				// afterwards.
 				planets[this.selectedPlanet].ships -= fleet.ships;
 				
-				fleet.desc_x = this.planets[this.selectedPlanet].GetPx();
-				fleet.desc_y = this.planets[this.selectedPlanet].GetPy();
-				fleet.SetPos( fleet.desc_x,  fleet.desc_y);
+				fleet.dest_x = this.planets[this.selectedPlanet].GetPx();
+				fleet.dest_y = this.planets[this.selectedPlanet].GetPy();
+				fleet.SetPos( fleet.dest_x,  fleet.dest_y);
 
 				fleetList.Add(fleet);
 
@@ -1636,7 +1636,7 @@ namespace UniverseConquest2
 
 					// The arrow angle is measured from the destination toward the fleet, which
 					// matches the direction Arrow expects.
-					int arrow_angle = CalcAngle( fleet.desc_x-vpx, fleet.desc_y-vpy, fleet.GetPx()-vpx, fleet.GetPy()-vpy);
+					int arrow_angle = CalcAngle( fleet.dest_x-vpx, fleet.dest_y-vpy, fleet.GetPx()-vpx, fleet.GetPy()-vpy);
 
 					SolidBrush fleet_brush = new SolidBrush(xc);
 					arrow.SetBrush(fleet_brush);
@@ -1647,18 +1647,18 @@ namespace UniverseConquest2
 
 					// The dotted path is drawn only when the fleet is at least 2 pixels from its
 					// destination in x or y.
-					if( Math.Abs(fleet.desc_x - fleet.GetPx()) >= 2 || Math.Abs(fleet.desc_y - fleet.GetPy()) >= 2) 
+					if( Math.Abs(fleet.dest_x - fleet.GetPx()) >= 2 || Math.Abs(fleet.dest_y - fleet.GetPy()) >= 2) 
 					{
 
 						double size = 1.5*arrow.GetSize();
 
-						double r = (fleet.desc_x - fleet.GetPx())*(fleet.desc_x - fleet.GetPx()) + (fleet.desc_y - fleet.GetPy())*(fleet.desc_y - fleet.GetPy());
+						double r = (fleet.dest_x - fleet.GetPx())*(fleet.dest_x - fleet.GetPx()) + (fleet.dest_y - fleet.GetPy())*(fleet.dest_y - fleet.GetPy());
 						double sr = Math.Sqrt(r);
 
 						// Arrows are spaced 1.5 arrow sizes apart along the path. Example: a path
 						// of 300 pixels with arrow size 10 holds 20 arrows.
-						step_x = size * (fleet.desc_x - fleet.GetPx())/sr;
-						step_y = size * (fleet.desc_y - fleet.GetPy())/sr;
+						step_x = size * (fleet.dest_x - fleet.GetPx())/sr;
+						step_y = size * (fleet.dest_y - fleet.GetPy())/sr;
 
 						// The number of steps is the path length over the arrow spacing, so a
 						// purely vertical path gets its arrows too.
@@ -1670,7 +1670,7 @@ namespace UniverseConquest2
 							arrow.Draw(gx);
 						}
 
-						System.Drawing.Rectangle crossRect = new System.Drawing.Rectangle(fleet.desc_x-vpx- (int)((double)size/6.0), fleet.desc_y-vpy - (int)((double)size/6.0), (int)((double)size/3.0), (int)((double)size/3.0));
+						System.Drawing.Rectangle crossRect = new System.Drawing.Rectangle(fleet.dest_x-vpx- (int)((double)size/6.0), fleet.dest_y-vpy - (int)((double)size/6.0), (int)((double)size/3.0), (int)((double)size/3.0));
 						
 						gx.FillEllipse(fleet_brush, crossRect);
 					}
@@ -2053,8 +2053,8 @@ namespace UniverseConquest2
 							// counts as a click. Anything longer was a pan and does not retarget.
 							if(dist < 5*scale_factor) 
 							{
-								fleetList[selectedFleet].desc_x = e.X + vpx;
-								fleetList[selectedFleet].desc_y = e.Y + vpy;
+								fleetList[selectedFleet].dest_x = e.X + vpx;
+								fleetList[selectedFleet].dest_y = e.Y + vpy;
 							}
 						} 
 						else 
@@ -2283,9 +2283,9 @@ namespace UniverseConquest2
 								fleet.ships = planets[j].ships/2+r.Next(planets[j].ships/2);
 								planets[j].ships -= fleet.ships;
 
-								fleet.desc_x = planets[j].GetPx();
-								fleet.desc_y = planets[j].GetPy();
-								fleet.SetPos( fleet.desc_x,  fleet.desc_y);
+								fleet.dest_x = planets[j].GetPx();
+								fleet.dest_y = planets[j].GetPy();
+								fleet.SetPos( fleet.dest_x,  fleet.dest_y);
 
 								fleet.speed = planets[j].GetShipSpeed();
 
@@ -2343,8 +2343,8 @@ namespace UniverseConquest2
 									// The destination is set to the planet's centre even for a
 									// rejected candidate. The final assignment always comes from
 									// the accepted pick.
-									fleet.desc_x = planets[dst_pl].GetPx()+planets[dst_pl].size/2;
-									fleet.desc_y = planets[dst_pl].GetPy()+planets[dst_pl].size/2;
+									fleet.dest_x = planets[dst_pl].GetPx()+planets[dst_pl].size/2;
+									fleet.dest_y = planets[dst_pl].GetPy()+planets[dst_pl].size/2;
 								}
 								fleetList.Add(fleet);
 							}
@@ -2598,23 +2598,23 @@ namespace UniverseConquest2
 				{
 					// A fleet already on its destination is not moved, so the arrival check below
 					// still runs for it.
-					if (fleet.GetPx() != fleet.desc_x || fleet.GetPy() != fleet.desc_y )
+					if (fleet.GetPx() != fleet.dest_x || fleet.GetPy() != fleet.dest_y )
 					{
-						double dist = Math.Sqrt((fleet.GetPx() - fleet.desc_x) * (fleet.GetPx() - fleet.desc_x) + (fleet.GetPy() - fleet.desc_y) * (fleet.GetPy() - fleet.desc_y));
+						double dist = Math.Sqrt((fleet.GetPx() - fleet.dest_x) * (fleet.GetPx() - fleet.dest_x) + (fleet.GetPy() - fleet.dest_y) * (fleet.GetPy() - fleet.dest_y));
 
 						// If the remaining distance is shorter than the full turn speed, the fleet
 						// first snaps onto its destination.
 						if (dist < fleet.speed)
 						{
-							fleet.SetPos( fleet.desc_x,  fleet.desc_y);
+							fleet.SetPos( fleet.dest_x,  fleet.dest_y);
 						}
 
 						// a and b are the unit vector pointing from the destination back to the
 						// fleet. Subtracting speed/numSpeedLevels times it moves the fleet toward
 						// the destination. Example: with speed 40, dist 100, dx = 60 and dy = 80,
 						// the fleet moves 6 in x and 8 in y in this sub-step.
-						double a = (fleet.GetPy() - fleet.desc_y)/dist;
-						double b = (fleet.GetPx() - fleet.desc_x)/dist;
+						double a = (fleet.GetPy() - fleet.dest_y)/dist;
+						double b = (fleet.GetPx() - fleet.dest_x)/dist;
 
 						// The double-precision position is used here so that fractional steps
 						// build up across sub-steps and are not truncated to whole pixels each
@@ -2624,7 +2624,7 @@ namespace UniverseConquest2
 
 					// Arrival is an exact integer match of position and destination. The snap
 					// above is what normally brings this about.
-					if (fleet.GetPx() == fleet.desc_x && fleet.GetPy() == fleet.desc_y)
+					if (fleet.GetPx() == fleet.dest_x && fleet.GetPy() == fleet.dest_y)
 					{
 						int px_begin = fleet.GetPx();
 						int py_begin = fleet.GetPy();
@@ -3037,8 +3037,8 @@ namespace UniverseConquest2
 				writer.Write(fleetList[i].ships);
 				writer.Write(fleetList[i].owner);
 
-				writer.Write(fleetList[i].desc_x);
-				writer.Write(fleetList[i].desc_y);
+				writer.Write(fleetList[i].dest_x);
+				writer.Write(fleetList[i].dest_y);
 
 				writer.Write(fleetList[i].GetPx());
 				writer.Write(fleetList[i].GetPy());
@@ -3164,10 +3164,10 @@ namespace UniverseConquest2
 				fleet.owner = s;
 
 				s = reader.ReadInt32();
-				fleet.desc_x = s;
+				fleet.dest_x = s;
 
 				s = reader.ReadInt32();
-				fleet.desc_y = s;
+				fleet.dest_y = s;
 
 				fleet.SetPos(reader.ReadInt32(), reader.ReadInt32());
 

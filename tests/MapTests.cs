@@ -79,7 +79,7 @@ namespace UniverseConquest2.Tests
             Assert.Single(Fleets);
             Assert.Equal(15, Fleets[0].ships);
             Assert.Equal(5, home.ships);
-            Assert.Equal(home.GetPx(), Fleets[0].desc_x);
+            Assert.Equal(home.GetPx(), Fleets[0].dest_x);
 
             Click("makeFleetBtn");
             Click("cancelFleetBtn");
@@ -98,12 +98,12 @@ namespace UniverseConquest2.Tests
             Assert.Equal("Target OK", Field<gButton>("moveFleetBtn").Text);
 
             Press(30, 30, 33, 34);
-            Assert.Equal(133, f.desc_x);
-            Assert.Equal(134, f.desc_y);
+            Assert.Equal(133, f.dest_x);
+            Assert.Equal(134, f.dest_y);
 
             Press(30, 30, 60, 70);
-            Assert.Equal(133, f.desc_x);
-            Assert.Equal(134, f.desc_y);
+            Assert.Equal(133, f.dest_x);
+            Assert.Equal(134, f.dest_y);
         }
 
         [Fact]

@@ -21,7 +21,7 @@ namespace UniverseConquest2.Tests
                 s.AppendFormat("{0} {1} {2} {3} {4} {5} {6} {7} {8} {9} {10} {11} {12} {13} {14};", p.GetPx(), p.GetPy(), p.production, p.ships, p.owner,
                     p.type, p.size, p.moon, p.moon_speed, p.GetBasicShipSpeed(), p.defence, p.production_bonus, p.ship_speed_bonus, p.curr_upgrade, p.curr_progress);
             foreach (Fleet f in Fleets)
-                s.AppendFormat("{0} {1} {2} {3} {4} {5} {6};", f.ships, f.owner, f.desc_x, f.desc_y, f.GetPx(), f.GetPy(), f.speed);
+                s.AppendFormat("{0} {1} {2} {3} {4} {5} {6};", f.ships, f.owner, f.dest_x, f.dest_y, f.GetPx(), f.GetPy(), f.speed);
             s.AppendFormat("{0} {1}", form.GetSelectedPlanet(), Get(form, "mapWidth"));
             return s.ToString();
         }

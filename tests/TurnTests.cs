@@ -122,7 +122,7 @@ namespace UniverseConquest2.Tests
             Assert.Equal(20, f.ships);
             Assert.Equal(20, Planets[1].ships);
             Assert.Equal(Planets[1].GetShipSpeed(), f.speed);
-            Assert.Equal(Planets[2].GetPx() + Planets[2].size / 2, f.desc_x);
+            Assert.Equal(Planets[2].GetPx() + Planets[2].size / 2, f.dest_x);
 
             // The largest share leaves one ship; no launch without the 1 in 15 roll.
             Planets[1].ships = 40;
