@@ -24,7 +24,7 @@ namespace UniverseConquest2
 		private System.Windows.Forms.MainMenu menu;
 		private System.Windows.Forms.MenuItem menuItem1;
 		private System.Windows.Forms.MenuItem menuClose;
-		private int sf = 1;
+		private int scale_factor = 1;
 		private SolidBrush yellow_brush = new SolidBrush( Color.Yellow );
 		private SolidBrush wheat_brush = new SolidBrush( Color.Wheat );
 		
@@ -34,37 +34,37 @@ namespace UniverseConquest2
 			
 			this.BackColor = Color.Black;
 
-			sf = UniverseForm.GetInstance().GetScaleFactor();
+			scale_factor = UniverseForm.GetInstance().GetScaleFactor();
 
 			bigFont = new Font( "uc2font", 22, FontStyle.Regular );
 			mediumFont = new Font( "uc2font", 13, FontStyle.Regular );
 
 			nextPlanet = new gButton();
-			nextPlanet.Size = new Size( 110*sf, 30*sf );
+			nextPlanet.Size = new Size( 110*scale_factor, 30*scale_factor );
 			nextPlanet.Text = "Next planet";
 			nextPlanet.Click += new System.EventHandler( nextPlanetClick );
 			this.Controls.Add( this.nextPlanet );
 
 			prevPlanet = new gButton();
-			prevPlanet.Size = new Size( 110*sf, 30*sf );
+			prevPlanet.Size = new Size( 110*scale_factor, 30*scale_factor );
 			prevPlanet.Text = "Prev planet";
 			prevPlanet.Click += new System.EventHandler( prevPlanetClick );
 			this.Controls.Add( this.prevPlanet );
 
 			upgradeProductionBtn = new gButton();
-			upgradeProductionBtn.Size = new Size( 90*sf, 30*sf );
+			upgradeProductionBtn.Size = new Size( 90*scale_factor, 30*scale_factor );
 			upgradeProductionBtn.Text = "Upgrade";
  			upgradeProductionBtn.Click += new System.EventHandler( upgradeProductionBtnClick );
 			this.Controls.Add( upgradeProductionBtn );
 			
 			upgradeSpeedBtn = new gButton();
-			upgradeSpeedBtn.Size = new Size( 90*sf, 30*sf );
+			upgradeSpeedBtn.Size = new Size( 90*scale_factor, 30*scale_factor );
 			upgradeSpeedBtn.Text = "Upgrade";
  			upgradeSpeedBtn.Click += new System.EventHandler( upgradeSpeedBtnClick );
 			this.Controls.Add( upgradeSpeedBtn );
 			
 			upgradeDefenceBtn = new gButton();
-			upgradeDefenceBtn.Size = new Size( 90*sf, 30*sf );
+			upgradeDefenceBtn.Size = new Size( 90*scale_factor, 30*scale_factor );
 			upgradeDefenceBtn.Text = "Upgrade";
  			upgradeDefenceBtn.Click += new System.EventHandler( upgradeDefenceBtnClick );
 			this.Controls.Add( upgradeDefenceBtn );
@@ -226,24 +226,24 @@ namespace UniverseConquest2
 			{
 				if( this.Width > this.Height )
 				{
-					// Each navigation button is centred in its own half of the width, 4*sf above
+					// Each navigation button is centred in its own half of the width, 4*scale_factor above
 					// the bottom edge. The upgrade buttons stack upward from just above the
-					// navigation row, right-aligned with a 2*sf gap.
-					nextPlanet.Location = new Point( this.Width/2 + (this.Width/2-nextPlanet.Width)/2, this.Height - nextPlanet.Height-4*sf );
-					prevPlanet.Location = new Point( (this.Width/2-nextPlanet.Width)/2, this.Height - nextPlanet.Height-4*sf );
+					// navigation row, right-aligned with a 2*scale_factor gap.
+					nextPlanet.Location = new Point( this.Width/2 + (this.Width/2-nextPlanet.Width)/2, this.Height - nextPlanet.Height-4*scale_factor );
+					prevPlanet.Location = new Point( (this.Width/2-nextPlanet.Width)/2, this.Height - nextPlanet.Height-4*scale_factor );
 
-					upgradeDefenceBtn.Location = new Point( this.Width-upgradeDefenceBtn.Width-4*sf, nextPlanet.Top-2*sf-upgradeDefenceBtn.Height );
-					upgradeSpeedBtn.Location = new Point( this.Width-upgradeSpeedBtn.Width-4*sf, upgradeDefenceBtn.Top-2*sf-upgradeSpeedBtn.Height );
-					upgradeProductionBtn.Location = new Point( this.Width-upgradeProductionBtn.Width-4*sf, upgradeSpeedBtn.Top-2*sf-upgradeProductionBtn.Height );
+					upgradeDefenceBtn.Location = new Point( this.Width-upgradeDefenceBtn.Width-4*scale_factor, nextPlanet.Top-2*scale_factor-upgradeDefenceBtn.Height );
+					upgradeSpeedBtn.Location = new Point( this.Width-upgradeSpeedBtn.Width-4*scale_factor, upgradeDefenceBtn.Top-2*scale_factor-upgradeSpeedBtn.Height );
+					upgradeProductionBtn.Location = new Point( this.Width-upgradeProductionBtn.Width-4*scale_factor, upgradeSpeedBtn.Top-2*scale_factor-upgradeProductionBtn.Height );
 				}
 				else
 				{
-					nextPlanet.Location = new Point( this.Width/2 + (this.Width/2-nextPlanet.Width)/2, this.Height - nextPlanet.Height-4*sf );
-					prevPlanet.Location = new Point( (this.Width/2-nextPlanet.Width)/2, this.Height - nextPlanet.Height-4*sf );
+					nextPlanet.Location = new Point( this.Width/2 + (this.Width/2-nextPlanet.Width)/2, this.Height - nextPlanet.Height-4*scale_factor );
+					prevPlanet.Location = new Point( (this.Width/2-nextPlanet.Width)/2, this.Height - nextPlanet.Height-4*scale_factor );
 					
-					upgradeDefenceBtn.Location = new Point( this.Width-upgradeDefenceBtn.Width-4*sf, nextPlanet.Top-2*sf-upgradeDefenceBtn.Height );
-					upgradeSpeedBtn.Location = new Point( this.Width-upgradeSpeedBtn.Width-4*sf, upgradeDefenceBtn.Top-2*sf-upgradeSpeedBtn.Height );
-					upgradeProductionBtn.Location = new Point( this.Width-upgradeProductionBtn.Width-4*sf, upgradeSpeedBtn.Top-2*sf-upgradeProductionBtn.Height );
+					upgradeDefenceBtn.Location = new Point( this.Width-upgradeDefenceBtn.Width-4*scale_factor, nextPlanet.Top-2*scale_factor-upgradeDefenceBtn.Height );
+					upgradeSpeedBtn.Location = new Point( this.Width-upgradeSpeedBtn.Width-4*scale_factor, upgradeDefenceBtn.Top-2*scale_factor-upgradeSpeedBtn.Height );
+					upgradeProductionBtn.Location = new Point( this.Width-upgradeProductionBtn.Width-4*scale_factor, upgradeSpeedBtn.Top-2*scale_factor-upgradeProductionBtn.Height );
 				}
 			}
 			this.Invalidate();
@@ -348,9 +348,9 @@ namespace UniverseConquest2
 			// Each label is right-aligned to end where its upgrade button begins, on the same row,
 			// and shows that upgrade's duration in turns.
 			drawFormat.Alignment = StringAlignment.Far;
-			g.DrawString( "Production ("+(UniverseForm.GetInstance().GetPlanets()[selected_planet].production_bonus*2+1)+" turns):", mediumFont, wheat_brush, new Rectangle( 0, upgradeProductionBtn.Top+4*sf, upgradeProductionBtn.Left, upgradeProductionBtn.Height ), drawFormat );
-			g.DrawString( "Ship speed ("+(UniverseForm.GetInstance().GetPlanets()[selected_planet].ship_speed_bonus*2+1)+" turns):", mediumFont, wheat_brush, new Rectangle( 0, upgradeSpeedBtn.Top+4*sf, upgradeSpeedBtn.Left, upgradeSpeedBtn.Height ), drawFormat );
-			g.DrawString( "Defence ("+(UniverseForm.GetInstance().GetPlanets()[selected_planet].defence*2+1)+" turns):", mediumFont, wheat_brush, new Rectangle( 0, upgradeDefenceBtn.Top+4*sf, upgradeDefenceBtn.Left, upgradeDefenceBtn.Height ), drawFormat );
+			g.DrawString( "Production ("+(UniverseForm.GetInstance().GetPlanets()[selected_planet].production_bonus*2+1)+" turns):", mediumFont, wheat_brush, new Rectangle( 0, upgradeProductionBtn.Top+4*scale_factor, upgradeProductionBtn.Left, upgradeProductionBtn.Height ), drawFormat );
+			g.DrawString( "Ship speed ("+(UniverseForm.GetInstance().GetPlanets()[selected_planet].ship_speed_bonus*2+1)+" turns):", mediumFont, wheat_brush, new Rectangle( 0, upgradeSpeedBtn.Top+4*scale_factor, upgradeSpeedBtn.Left, upgradeSpeedBtn.Height ), drawFormat );
+			g.DrawString( "Defence ("+(UniverseForm.GetInstance().GetPlanets()[selected_planet].defence*2+1)+" turns):", mediumFont, wheat_brush, new Rectangle( 0, upgradeDefenceBtn.Top+4*scale_factor, upgradeDefenceBtn.Left, upgradeDefenceBtn.Height ), drawFormat );
 			drawFormat.Dispose();
 		}
 
