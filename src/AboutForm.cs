@@ -11,7 +11,7 @@ public class AboutForm : System.Windows.Forms.Form
 	private Font bfont = new Font("uc2font", 24, FontStyle.Bold);
 	private Font nfont = new Font("Tahoma", 13, FontStyle.Regular);
 	private System.Windows.Forms.MainMenu menu;
-	private System.Windows.Forms.MenuItem menuItem1;
+	private System.Windows.Forms.MenuItem menuBlank;
 	private System.Windows.Forms.MenuItem menuClose;
 	private gButton sellavexUrlBtn;
 	/// <summary>
@@ -50,18 +50,18 @@ public class AboutForm : System.Windows.Forms.Form
 	private void InitializeComponent()
 	{
 		this.menu = new System.Windows.Forms.MainMenu();
-		this.menuItem1 = new System.Windows.Forms.MenuItem();
+		this.menuBlank = new System.Windows.Forms.MenuItem();
 		this.menuClose = new System.Windows.Forms.MenuItem();
 		this.SuspendLayout();
 		// 
 		// menu
 		// 
-		this.menu.MenuItems.Add(this.menuItem1);
+		this.menu.MenuItems.Add(this.menuBlank);
 		this.menu.MenuItems.Add(this.menuClose);
 		// 
-		// menuItem1
+		// menuBlank
 		// 
-		this.menuItem1.Text = " ";        
+		this.menuBlank.Text = " ";        
 		// 
 		// menuClose
 		// 

@@ -15,9 +15,9 @@ namespace UniverseConquest2
 		List<string> strList;
 		private Bitmap backgroundBitmap;
 		private System.ComponentModel.IContainer components = null;
-		private System.Windows.Forms.MainMenu mainMenu1;
-		private System.Windows.Forms.MenuItem menuItem1;
-		private System.Windows.Forms.MenuItem menuItem2;
+		private System.Windows.Forms.MainMenu menu;
+		private System.Windows.Forms.MenuItem menuBlank;
+		private System.Windows.Forms.MenuItem menuClose;
 		private int scale_factor = 1;
 		private string winner_name = "";
 		
@@ -157,7 +157,7 @@ namespace UniverseConquest2
 			drawFormat.Dispose();
 		}
 
-		private void menuItem2_Click(object sender, System.EventArgs e)
+		private void menuClose_Click(object sender, System.EventArgs e)
 		{
 			this.Close();
 		}
@@ -179,21 +179,21 @@ namespace UniverseConquest2
 
 		private void InitializeComponent()
 		{
-			this.mainMenu1 = new System.Windows.Forms.MainMenu();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.menu = new System.Windows.Forms.MainMenu();
+			this.menuBlank = new System.Windows.Forms.MenuItem();
+			this.menuClose = new System.Windows.Forms.MenuItem();
 			this.SuspendLayout();
-			this.mainMenu1.MenuItems.Add( this.menuItem1 );
-			this.mainMenu1.MenuItems.Add( this.menuItem2 );
-			this.menuItem1.Text = " ";
-			this.menuItem2.Text = "Close";
-			this.menuItem2.Click += new System.EventHandler( this.menuItem2_Click );
+			this.menu.MenuItems.Add( this.menuBlank );
+			this.menu.MenuItems.Add( this.menuClose );
+			this.menuBlank.Text = " ";
+			this.menuClose.Text = "Close";
+			this.menuClose.Click += new System.EventHandler( this.menuClose_Click );
 			this.AutoScaleDimensions = new System.Drawing.SizeF( 96F, 96F );
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
 			this.AutoScroll = true;
 			this.ClientSize = new System.Drawing.Size( 240, 294 );
 			this.Location = new System.Drawing.Point( 0, 0 );
-			this.Menu = this.mainMenu1;
+			this.Menu = this.menu;
 			this.Name = "FinishGame";
 			this.Text = "FinishGame";
 			this.WindowState = System.Windows.Forms.FormWindowState.Maximized;

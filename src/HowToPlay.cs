@@ -9,8 +9,8 @@ public class HowToPlay : System.Windows.Forms.Form
 
 	private System.ComponentModel.IContainer components;
 
-	private System.Windows.Forms.MainMenu mainMenu1;
-	private System.Windows.Forms.MenuItem menuItem1;
+	private System.Windows.Forms.MainMenu menu;
+	private System.Windows.Forms.MenuItem menuBlank;
 	private System.Windows.Forms.MenuItem CloseHowToPlay;
 	private int scaleFactor;
 	private class Fragment {
@@ -140,24 +140,24 @@ public class HowToPlay : System.Windows.Forms.Form
 	/// </summary>
 	private void InitializeComponent()
 	{
-		this.mainMenu1 = new System.Windows.Forms.MainMenu();
-		this.menuItem1 = new System.Windows.Forms.MenuItem();
+		this.menu = new System.Windows.Forms.MainMenu();
+		this.menuBlank = new System.Windows.Forms.MenuItem();
 		this.CloseHowToPlay = new System.Windows.Forms.MenuItem();
 		this.SuspendLayout();
 		// 
-		// mainMenu1
+		// menu
 		// 
-		this.mainMenu1.MenuItems.Add(this.menuItem1);
-		this.mainMenu1.MenuItems.Add(this.CloseHowToPlay);
+		this.menu.MenuItems.Add(this.menuBlank);
+		this.menu.MenuItems.Add(this.CloseHowToPlay);
 		// 
-		// menuItem1
+		// menuBlank
 		// 
-		this.menuItem1.Text = " ";        
+		this.menuBlank.Text = " ";        
 		// 
 		// CloseHowToPlay
 		// 
 		this.CloseHowToPlay.Text = "Close";       
-		this.CloseHowToPlay.Click += new System.EventHandler(this.CloseHowToPlay_Click_1);		
+		this.CloseHowToPlay.Click += new System.EventHandler(this.CloseHowToPlay_Click);		
 		// 
 		// HowToPlay
 		// 
@@ -166,7 +166,7 @@ public class HowToPlay : System.Windows.Forms.Form
 		this.AutoScroll = true;
 		this.ClientSize = new System.Drawing.Size(240, 294);
 		this.Location = new System.Drawing.Point(0, 0);
-		this.Menu = this.mainMenu1;
+		this.Menu = this.menu;
 		this.Name = "HowToPlay";
 		this.Text = "HowToPlay";
 		this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
@@ -408,11 +408,6 @@ public class HowToPlay : System.Windows.Forms.Form
 		fragments[currFragment].SetWidth(Width);
 		fragments[currFragment].Draw(e.Graphics);
 
-	}
-
-	private void CloseHowToPlay_Click_1(object sender, EventArgs e)
-	{
-		Close();
 	}
 }
 }

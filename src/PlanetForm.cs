@@ -22,7 +22,7 @@ namespace UniverseConquest2
 		private int planet_count;
 		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.MainMenu menu;
-		private System.Windows.Forms.MenuItem menuItem1;
+		private System.Windows.Forms.MenuItem menuBlank;
 		private System.Windows.Forms.MenuItem menuClose;
 		private int scale_factor = 1;
 		private SolidBrush yellow_brush = new SolidBrush( Color.Yellow );
@@ -372,12 +372,12 @@ namespace UniverseConquest2
 		private void InitializeComponent()
 		{
 			this.menu = new System.Windows.Forms.MainMenu();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
+			this.menuBlank = new System.Windows.Forms.MenuItem();
 			this.menuClose = new System.Windows.Forms.MenuItem();
 			this.SuspendLayout();
-			this.menu.MenuItems.Add( this.menuItem1 );
+			this.menu.MenuItems.Add( this.menuBlank );
 			this.menu.MenuItems.Add( this.menuClose );
-			this.menuItem1.Text = " ";
+			this.menuBlank.Text = " ";
 			this.menuClose.Text = "Close";
 			this.menuClose.Click += new System.EventHandler( this.menuClose_Click );
 			this.AutoScaleDimensions = new System.Drawing.SizeF( 96F, 96F );

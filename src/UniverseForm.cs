@@ -18,15 +18,15 @@ namespace UniverseConquest2
 		private MainMenu			menu;
 		private ListBox				listReports;
 		private MenuItem			menuPlanet;
-		private MenuItem			menuItem2;
+		private MenuItem			menuMain;
 		private MenuItem			menuAbout;
 		private MenuItem			menuOptions;
-		private MenuItem			menuItem7;
+		private MenuItem			menuSeparator1;
 		private MenuItem			menuExittomenu;
 		private MenuItem			menuExit;
 		private MenuItem			menuLoad;
 		private MenuItem			menuSave;
-		private MenuItem			menuItem4;
+		private MenuItem			menuSeparator2;
 		private MenuItem			menuHowToPlay;
 
 		private System.Drawing.Bitmap m_backBitmap;
@@ -144,46 +144,46 @@ namespace UniverseConquest2
 		private void InitializeComponent() {
 			this.menu = new System.Windows.Forms.MainMenu();
 			this.menuPlanet = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.menuMain = new System.Windows.Forms.MenuItem();
 			this.menuAbout = new System.Windows.Forms.MenuItem();
 			this.menuOptions = new System.Windows.Forms.MenuItem();
 			this.menuHowToPlay = new System.Windows.Forms.MenuItem();
-			this.menuItem7 = new System.Windows.Forms.MenuItem();
+			this.menuSeparator1 = new System.Windows.Forms.MenuItem();
 			this.menuLoad = new System.Windows.Forms.MenuItem();
 			this.menuSave = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
+			this.menuSeparator2 = new System.Windows.Forms.MenuItem();
 			this.menuExittomenu = new System.Windows.Forms.MenuItem();
 			this.menuExit = new System.Windows.Forms.MenuItem();
 			this.listReports = new System.Windows.Forms.ListBox();
 			this.SuspendLayout();
 
 			this.menu.MenuItems.Add(this.menuPlanet);
-			this.menu.MenuItems.Add(this.menuItem2);
+			this.menu.MenuItems.Add(this.menuMain);
 
 			this.menuPlanet.Text = "Planet";
 			this.menuPlanet.Click += new System.EventHandler(this.menuPlanet_Click);
-			this.menuItem2.MenuItems.Add(this.menuAbout);
-			this.menuItem2.MenuItems.Add(this.menuOptions);
-			this.menuItem2.MenuItems.Add(this.menuHowToPlay);
-			this.menuItem2.MenuItems.Add(this.menuItem7);
-			this.menuItem2.MenuItems.Add(this.menuLoad);
-			this.menuItem2.MenuItems.Add(this.menuSave);
-			this.menuItem2.MenuItems.Add(this.menuItem4);
-			this.menuItem2.MenuItems.Add(this.menuExittomenu);
-			this.menuItem2.MenuItems.Add(this.menuExit);
-			this.menuItem2.Text = "Menu";
+			this.menuMain.MenuItems.Add(this.menuAbout);
+			this.menuMain.MenuItems.Add(this.menuOptions);
+			this.menuMain.MenuItems.Add(this.menuHowToPlay);
+			this.menuMain.MenuItems.Add(this.menuSeparator1);
+			this.menuMain.MenuItems.Add(this.menuLoad);
+			this.menuMain.MenuItems.Add(this.menuSave);
+			this.menuMain.MenuItems.Add(this.menuSeparator2);
+			this.menuMain.MenuItems.Add(this.menuExittomenu);
+			this.menuMain.MenuItems.Add(this.menuExit);
+			this.menuMain.Text = "Menu";
 			this.menuAbout.Text = "About";
 			this.menuAbout.Click += new System.EventHandler(this.menuAbout_Click);
 			this.menuOptions.Text = "Options";
 			this.menuOptions.Click += new System.EventHandler(this.menuOptions_Click);
 			this.menuHowToPlay.Text = "How to play";
 			this.menuHowToPlay.Click += new System.EventHandler(this.menuHowToPlay_Click);
-			this.menuItem7.Text = "-";
+			this.menuSeparator1.Text = "-";
 			this.menuLoad.Text = "Load game";
-			this.menuLoad.Click += new System.EventHandler(this.menuLoad_Click_1);
+			this.menuLoad.Click += new System.EventHandler(this.menuLoad_Click);
 			this.menuSave.Text = "Save game";
-			this.menuSave.Click += new System.EventHandler(this.menuSave_Click_1);
-			this.menuItem4.Text = "-";
+			this.menuSave.Click += new System.EventHandler(this.menuSave_Click);
+			this.menuSeparator2.Text = "-";
 			this.menuExittomenu.Text = "Exit to menu";
 			this.menuExittomenu.Click += new System.EventHandler(this.menuExittomenu_Click);
 			this.menuExit.Text = "Exit";
@@ -3323,12 +3323,12 @@ namespace UniverseConquest2
 			howto.ShowDialog();
 		}
 
-		private void menuSave_Click_1(object sender, System.EventArgs e)
+		private void menuSave_Click(object sender, System.EventArgs e)
 		{
 			SaveGame();		
 		}
 
-		private void menuLoad_Click_1(object sender, System.EventArgs e)
+		private void menuLoad_Click(object sender, System.EventArgs e)
 		{
 			LoadGame();
 		}
