@@ -36,8 +36,8 @@ namespace UniverseConquest2
 
         public void SetPos(int x, int y)
         {
-            px = (double)x;
-            py = (double)y;
+            px = x;
+            py = y;
         }
 
         // basic value
@@ -51,7 +51,7 @@ namespace UniverseConquest2
         {
             // Each bonus point adds 10 percent, e.g. base 10 with bonus 5 gives 10 * 1.5 = 15. The
             // result is truncated toward zero.
-            double fc = (1d * 100 + ship_speed_bonus * 10d) / 100;
+            double fc = (100 + ship_speed_bonus * 10d) / 100;
             return (int)(ships_speed * fc);
         }
 

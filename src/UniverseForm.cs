@@ -56,7 +56,7 @@ namespace UniverseConquest2
 		private int					panelSize;
 		private int					minimapSize;
 
-		private UniverseForm.GameState gameState;
+		private GameState gameState;
 		private int					playersNum;
 		private Player[]			players;
 
@@ -1373,14 +1373,14 @@ namespace UniverseConquest2
 				return;
 			}
 
-			double a = ((double)(angle)*Math.PI)/180.0;
+			double a = angle*Math.PI/180.0;
 
-			int x = (int)((double)(size) * 1.2 * Math.Sin(a));
+			int x = (int)(size * 1.2 * Math.Sin(a));
 			// size/4 is integer division before the scaling.
-			int y = (int)((double)(size/4) * 1.2 * Math.Cos(a));
+			int y = (int)(size/4 * 1.2 * Math.Cos(a));
 
-			x = xc - vpx - (int)x;
-			y = yc - vpy - (int)y;
+			x = xc - vpx - x;
+			y = yc - vpy - y;
 
 			// The transparent colour key is read from a planet bitmap that shares the moon's
 			// index, not from the moon bitmap.
@@ -1416,8 +1416,8 @@ namespace UniverseConquest2
 					int current_frame_x;
 					int current_frame_y;
 
-					current_frame_y = (int)((planetFrame/9)*100);
-					current_frame_x = (int)(planetFrame*100 - (int)planetFrame/9*900);
+					current_frame_y = planetFrame/9*100;
+					current_frame_x = planetFrame*100 - planetFrame/9*900;
 
 					// Moon angles advance once per paint, not once per turn, so moon speed depends
 					// on the repaint rate.
@@ -1506,7 +1506,7 @@ namespace UniverseConquest2
 					{
 						// The same bonus formula as EndTurn, so the displayed production matches
 						// the real income.
-						double actual_prod = (100 + ((double)planets[i].production_bonus*10) )/100.0;
+						double actual_prod = (100 + planets[i].production_bonus*10)/100.0;
 						s += "Prod: " + ((int)(planets[i].production*actual_prod));
 					}
 
@@ -1525,12 +1525,12 @@ namespace UniverseConquest2
 		{
 			for(int i = 0; i < 8; ++i) 
 			{
-				double a = ((double)(lastSelectedAngle-i*(20-i))*Math.PI)/180.0;
-				int x = (int)((double)(size*0.7) * Math.Sin(a));
-				int y = (int)((double)(size*0.7) * Math.Cos(a));
+				double a = (lastSelectedAngle-i*(20-i))*Math.PI/180.0;
+				int x = (int)(size*0.7 * Math.Sin(a));
+				int y = (int)(size*0.7 * Math.Cos(a));
 
-				x = xc - vpx - (int)x;
-				y = yc - vpy - (int)y;
+				x = xc - vpx - x;
+				y = yc - vpy - y;
 
 				System.Drawing.Rectangle dotRect = new System.Drawing.Rectangle(x - 3*scale_factor/(i+1), y - 3*scale_factor/(i+1), 6*scale_factor/(i+1), 6*scale_factor/(i+1));
 
@@ -1557,13 +1557,13 @@ namespace UniverseConquest2
 
 			if(x2 < px) 
 			{
-				double a = Math.Asin(((double)py-y2)/dist);
+				double a = Math.Asin((py-y2)/dist);
 				ret_val = (int)(a*180.0/Math.PI);
 				ret_val += 90;
 			} 
 			else 
 			{
-				double a = Math.Asin(((double)y2-py)/dist);
+				double a = Math.Asin((y2-py)/dist);
 				ret_val = (int)(a*180.0/Math.PI);
 				ret_val -= 90;
 			}
@@ -1666,11 +1666,11 @@ namespace UniverseConquest2
 						
 						for (int i = 1; i < maxSteps+1; ++i)
 						{
-							arrow.SetDrawingOffset((int)((double)fleet.GetPx() - vpx + step_x*i), (int)((double)fleet.GetPy() - vpy + step_y*i));
+							arrow.SetDrawingOffset((int)(fleet.GetPx() - vpx + step_x*i), (int)(fleet.GetPy() - vpy + step_y*i));
 							arrow.Draw(gx);
 						}
 
-						System.Drawing.Rectangle crossRect = new System.Drawing.Rectangle(fleet.dest_x-vpx- (int)((double)size/6.0), fleet.dest_y-vpy - (int)((double)size/6.0), (int)((double)size/3.0), (int)((double)size/3.0));
+						System.Drawing.Rectangle crossRect = new System.Drawing.Rectangle(fleet.dest_x-vpx- (int)(size/6.0), fleet.dest_y-vpy - (int)(size/6.0), (int)(size/3.0), (int)(size/3.0));
 						
 						gx.FillEllipse(fleet_brush, crossRect);
 					}
@@ -2334,7 +2334,7 @@ namespace UniverseConquest2
 
 									double pl_dist = Math.Sqrt((planets[dst_pl].GetPx() - planets[j].GetPx())*(planets[dst_pl].GetPx() - planets[j].GetPx()) + (planets[dst_pl].GetPy() - planets[j].GetPy())*(planets[dst_pl].GetPy() - planets[j].GetPy()));
 									
-									if(pl_dist > (double)(this.mapWidth*0.5) && infinity_loop < 10) 
+									if(pl_dist > this.mapWidth*0.5 && infinity_loop < 10) 
 									{
 										destOk = false;
 									}
@@ -2454,7 +2454,7 @@ namespace UniverseConquest2
 				{
 					// Owned planets produce production times (100 + 10 per bonus level)%. Example:
 					// production 12 with bonus 2 gives 12 * 1.2 = 14 ships.
-					double actual_prod = (100 + ((double)planets[i].production_bonus*10) )/100.0;
+					double actual_prod = (100 + planets[i].production_bonus*10)/100.0;
 
 					planets[i].ships += (int)(planets[i].production*actual_prod);
 					// ship_built counts base production without the bonus, so the end-game
@@ -2653,7 +2653,7 @@ namespace UniverseConquest2
 									// Defence strength is ships plus ships times defence/10.
 									// Example: 20 ships with defence 3 gives 20 + 6 = 26.
 									int def = planets[j].ships;
-									def += (int)((double)planets[j].ships*((double)planets[j].defence/10.0));
+									def += (int)(planets[j].ships*(planets[j].defence/10.0));
 									int off = fleet.ships;
 
 									// Each side rolls a random value below its own strength.
@@ -3107,8 +3107,7 @@ namespace UniverseConquest2
 
 			for(int i = 0; i < playersNum; ++i) 
 			{
-				int str_len;
-				str_len = reader.ReadInt32();
+				int str_len = reader.ReadInt32();
 
 				string str= "";
 				for(int j = 0; j < str_len; ++j) 
@@ -3154,28 +3153,21 @@ namespace UniverseConquest2
 
 			for(int i = 0; i < flt_len; ++i) 
 			{
-				int s;
 				Fleet fleet = new Fleet();
 
-				s = reader.ReadInt32();
-				fleet.ships = s;
+				fleet.ships = reader.ReadInt32();
 
-				s = reader.ReadInt32();
-				fleet.owner = s;
+				fleet.owner = reader.ReadInt32();
 
-				s = reader.ReadInt32();
-				fleet.dest_x = s;
+				fleet.dest_x = reader.ReadInt32();
 
-				s = reader.ReadInt32();
-				fleet.dest_y = s;
+				fleet.dest_y = reader.ReadInt32();
 
 				fleet.SetPos(reader.ReadInt32(), reader.ReadInt32());
 
-				s = reader.ReadInt32();
-				fleet.selected = s;
+				fleet.selected = reader.ReadInt32();
 
-				s = reader.ReadInt32();
-				fleet.speed = s;
+				fleet.speed = reader.ReadInt32();
 
 				fleetList.Add(fleet);
 			}

@@ -11,9 +11,7 @@ class gEdit : TextBox
 		this.ForeColor = Color.Wheat;
 		this.Font = new Font("UC2Font", 13);
 		
-		BorderStyle s = new BorderStyle();
-		s = BorderStyle.FixedSingle;
-		this.BorderStyle = s;
+		this.BorderStyle = BorderStyle.FixedSingle;
 	}
 
 	protected override void OnPaint(PaintEventArgs e)

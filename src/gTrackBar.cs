@@ -46,8 +46,8 @@ namespace UniverseConquest2
             upBtn = new gButton();
             upBtn.Text = ">>";
 
-            this.Controls.Add((Control)upBtn);
-            this.Controls.Add((Control)downBtn);
+            this.Controls.Add(upBtn);
+            this.Controls.Add(downBtn);
 
             min = 0;
             value = 1;
@@ -145,7 +145,7 @@ namespace UniverseConquest2
             sf.Alignment = StringAlignment.Center;
             e.Graphics.DrawString(value.ToString(), font,
                                         Brushes.White,
-                                        (RectangleF)new Rectangle(0, 0, ClientSize.Width, ClientSize.Height),
+                                        new Rectangle(0, 0, ClientSize.Width, ClientSize.Height),
                                         sf);
             sf.Dispose();
         }
