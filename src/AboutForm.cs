@@ -245,7 +245,6 @@ public class AboutForm : System.Windows.Forms.Form
 		int top = 0;
 		if (Height > Width)
 			top = 25 * UniverseForm.GetInstance().GetScaleFactor();
-		g.FillRectangle(Brushes.Black, new Rectangle(0, 0, Width, Height));
 		g.DrawImage(backgroundBitmap, new Rectangle(0, 
 						top, width, height), new Rectangle(0, 0, bmpWidth, bmpHeight), GraphicsUnit.Pixel);
 		int landscape = 0;

@@ -75,8 +75,6 @@ namespace UniverseConquest2
 		
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			e.Graphics.FillRectangle( Brushes.Black, new Rectangle( 0, 0, this.Width, this.Height ) );
-
 			Graphics g = e.Graphics;
 			g.FillRectangle( Brushes.Black, new Rectangle( 0, 0, this.Width, this.Height ) );
 			int w = backgroundBitmap.Width;
@@ -95,7 +93,6 @@ namespace UniverseConquest2
 			// step.
 			if( this.Height>this.Width )
 			ny = 25*UniverseForm.GetInstance().GetScaleFactor();
-			g.FillRectangle( Brushes.Black, new Rectangle( 0, 0, this.Width, this.Height ) );
 			g.DrawImage( backgroundBitmap, new Rectangle( 0, ny, nw, nh ), new Rectangle( 0, 0, w, h ), GraphicsUnit.Pixel );
 			
 
@@ -136,14 +133,13 @@ namespace UniverseConquest2
 				if( color==9 ) c = Color.LightGray;
 				SolidBrush cb = new SolidBrush( c );
 				
-				// This is n % 3 == 0, which selects the name column.
-				if( n==n/3*3 )
+				if( n%3==0 )
 				e.Graphics.DrawString( s, smallFont, cb, new Rectangle( 5, Y, this.Width, 40 ) );
 				
-				if( n==n/3*3+1 )
+				if( n%3==1 )
 				e.Graphics.DrawString( s, smallFont, cb, new Rectangle( (int)(this.Width*0.4), Y, this.Width, 40 ) );
 
-				if( n==n/3*3+2 )
+				if( n%3==2 )
 				{
 				// The third value sits at 78 percent of the width, not 67 like its header, so it
 				// lines up under the header's longer text.

@@ -380,7 +380,6 @@ public class HowToPlay : System.Windows.Forms.Form
 		// In portrait the background is moved down by 25 units times the scale factor.
 		if (Height > Width)
 			top = 25 * UniverseForm.GetInstance().GetScaleFactor();
-		Gfx.FillRectangle(Brushes.Black, new Rectangle(0, 0, Width, Height));
 		Gfx.DrawImage(backgroundBitmap, new Rectangle(0, 
 						top, width, height), new Rectangle(0, 0, bmpWidth, bmpHeight), GraphicsUnit.Pixel);
 

@@ -330,11 +330,6 @@ namespace UniverseConquest2
 			smallFont = new System.Drawing.Font("UC2Font", 9 , System.Drawing.FontStyle.Regular);
 			bigFont = new System.Drawing.Font("UC2Font", 32 , System.Drawing.FontStyle.Bold);
 
-			if( Screen.PrimaryScreen.WorkingArea.Height > 400 || Screen.PrimaryScreen.WorkingArea.Width > 400) 
-			{
-				scale_factor = 2;
-			}	
-
 			arrow = new Arrow();
 
 			timer = new System.Windows.Forms.Timer();
@@ -972,7 +967,6 @@ namespace UniverseConquest2
 			this.okFleetBtn.Hide();
 			this.cancelFleetBtn.Hide();
 			this.makeFleetBtn.Hide();
-			this.moveFleetBtn.Hide();
 			this.moveFleetBtn.Hide();
 			this.nextPlanetBtn.Hide();
 			this.nextFleetBtn.Hide();
@@ -1910,7 +1904,7 @@ namespace UniverseConquest2
 				this.nextPlanetBtn.Hide();
 				this.nextFleetBtn.Hide();
 				this.prevPlanetBtn.Hide();
-				this.nextPlanetBtn.Hide();
+				this.prevFleetBtn.Hide();
 
 				if(this.is_landscape == 0) 
 				{
