@@ -1,6 +1,3 @@
-using System.Windows.Forms;
-using System.Timers;
-
 namespace UniverseConquest2
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using UniverseConquest2.Properties;
 using System.Drawing;
 
 namespace UniverseConquest2

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Media;
 using System.IO;
 using System.Windows.Forms;
 using System.Reflection;
