@@ -226,9 +226,9 @@ namespace UniverseConquest2
 			{
 				if( this.Width > this.Height )
 				{
-					// Each navigation button is centred in its own half of the width, 4*scale_factor above
-					// the bottom edge. The upgrade buttons stack upward from just above the
-					// navigation row, right-aligned with a 2*scale_factor gap.
+					// Each navigation button is centred in its own half of the width,
+					// 4*scale_factor above the bottom edge. The upgrade buttons stack upward from
+					// just above the navigation row, right-aligned with a 2*scale_factor gap.
 					nextPlanet.Location = new Point( this.Width/2 + (this.Width/2-nextPlanet.Width)/2, this.Height - nextPlanet.Height-4*scale_factor );
 					prevPlanet.Location = new Point( (this.Width/2-nextPlanet.Width)/2, this.Height - nextPlanet.Height-4*scale_factor );
 
